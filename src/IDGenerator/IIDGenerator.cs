@@ -1,0 +1,7 @@
+namespace CommonUnit.IDGenerator
+{
+    public interface IIDGenerator
+    {
+        string GeneratNewID(IDGenerateParm parm);
+    }
+}
