@@ -29,14 +29,15 @@ namespace CommonUnit.Tests
         }
 
         [Fact]
-        public void CurrentMonthRangeHoldsNow()
+        public void CurrentMonthRangeHoldsBothItsBounds()
         {
             DateTime sdt, edt, now = DateTime.Now;
             DateTimeHelper.FormateSDAndED("cm", "", out sdt, out edt);
 
             Assert.Equal(new DateTime(now.Year, now.Month, 1), sdt);
             Assert.Equal(sdt.AddMonths(1).AddMilliseconds(-1), edt);
-            Assert.True(DateTimeHelper.IsRange(now, sdt, edt));
+            Assert.True(DateTimeHelper.IsRange(sdt, sdt, edt));
+            Assert.True(DateTimeHelper.IsRange(edt, sdt, edt));
             Assert.False(DateTimeHelper.IsRange(sdt.AddMilliseconds(-1), sdt, edt));
             Assert.False(DateTimeHelper.IsRange(edt.AddMilliseconds(1), sdt, edt));
         }

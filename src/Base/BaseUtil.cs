@@ -65,8 +65,7 @@ namespace CommonUnit.Base
 
         public static bool IsRange(DateTime CompareDT, DateTime SDT, DateTime EDT)
         {
-            // Both bounds are exclusive, so a time equal to sdt or edt is outside.
-            bool r = CompareDT.CompareTo(SDT) > 0 && CompareDT.CompareTo(EDT) < 0;
+            bool r = CompareDT.CompareTo(SDT) >= 0 && CompareDT.CompareTo(EDT) <= 0;
             return r;
         }
         
