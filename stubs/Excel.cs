@@ -119,7 +119,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Sheets Worksheets
         {
-            get { return new Sheets(book); }
+            get { return Sheets; }
         }
         public Sheets Sheets
         {

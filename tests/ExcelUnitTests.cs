@@ -23,6 +23,11 @@ namespace CommonUnit.Tests
 
         private static readonly List<string> header = new List<string> { "A", "B" };
 
+        private static string TempName()
+        {
+            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        }
+
         private static string Export()
         {
             var table = new DataTable();
@@ -30,7 +35,7 @@ namespace CommonUnit.Tests
             table.Columns.Add("b");
             table.Rows.Add("1", "x");
             table.Rows.Add("2", "");
-            string name = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string name = TempName();
             ExcelUnit.doExport(name, header, table);
             return name + ".XLS";
         }
@@ -53,7 +58,7 @@ namespace CommonUnit.Tests
         [Fact]
         public void HeaderOnlyExportHoldsOneRow()
         {
-            string name = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string name = TempName();
             ExcelUnit.doExportA(name, header, null);
             DataTable back = ExcelUnit.formatExcelToDataTable(name + ".XLS", 0);
             File.Delete(name + ".XLS");
