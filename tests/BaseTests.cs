@@ -16,6 +16,7 @@ namespace CommonUnit.Tests
         public void SampleIDGeneratorGivesTheNextZeroPaddedID()
         {
             Assert.Equal("00042", generator.GeneratNewID(new IDGenerateParm { BaseValue = "41", IDLength = 5 }));
+            Assert.Equal("100000", generator.GeneratNewID(new IDGenerateParm { BaseValue = "99999", IDLength = 5 }));
         }
 
         [Fact]

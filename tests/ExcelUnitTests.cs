@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using CommonUnit.Base;
@@ -80,13 +81,18 @@ namespace CommonUnit.Tests
         }
 
         [Fact]
-        public void PrintToFileWritesTheFirstSheet()
+        public void PrintToFileWritesTheFirstSheetBesideTheWorkbookAndLeavesOtherExcelsRunning()
         {
-            string file = Export(), printed = @"E:\a\DY.prn";
-            File.Delete(printed);
+            string file = Export(), printed = Path.ChangeExtension(file, ".prn"), excel = Path.Combine(TempName(), "EXCEL");
+            Directory.CreateDirectory(Path.GetDirectoryName(excel));
+            File.Copy("/bin/sleep", excel);
+            Process other = Process.Start(excel, "30");
             ExcelUnit.PrintToFile(file);
             File.Delete(file);
 
+            Assert.False(other.WaitForExit(500));
+            other.Kill();
+            Directory.Delete(Path.GetDirectoryName(excel), true);
             Assert.Equal(new[] { "A\tB", "1\tx", "2\t" }, File.ReadAllLines(printed));
             File.Delete(printed);
         }

@@ -54,6 +54,7 @@ namespace CommonUnit.Tests
         {
             Assert.Equal("203.0.113.7", ClientIP("10.1.2.3, 192.168.0.9, 203.0.113.7", "198.51.100.1"));
             Assert.Equal("203.0.113.8", ClientIP("203.0.113.8", "198.51.100.1"));
+            Assert.Equal("198.51.100.1", ClientIP("10.1.2.3, 192.168.0.9", "198.51.100.1"));
             Assert.Equal("198.51.100.1", ClientIP("unknown", "198.51.100.1"));
             Assert.Equal("198.51.100.1", ClientIP(null, "198.51.100.1"));
             Assert.True(HttpHelper.IsIPAddress("192.168.1.10"));
@@ -69,11 +70,13 @@ namespace CommonUnit.Tests
         public void PageContentGetsAPagerForTheCurrentUrl()
         {
             Browse("http://localhost/news.aspx?id=3", "id=3");
-            Assert.Equal("two<div class='newspage'><a href='/news.aspx?id=3&p=1'>上一页</a> <a href='/news.aspx?id=3&p=1'>1 </a> "
-                + "<span>2</span>   <a href='/news.aspx?id=3&p=3'>3 </a> <a href='/news.aspx?id=3&p=3'>下一页</a></div>",
+            Assert.Equal("two<div class='newspage'><a href='/news.aspx?id=3&amp;p=1'>上一页</a> <a href='/news.aspx?id=3&amp;p=1'>1 </a> "
+                + "<span>2</span>   <a href='/news.aspx?id=3&amp;p=3'>3 </a> <a href='/news.aspx?id=3&amp;p=3'>下一页</a></div>",
                 HttpHelper.getPageContent("one[pages]two[pages]three", 2));
             Assert.StartsWith("one<div class='newspage'>", HttpHelper.getPageContent("one[pages]two", 9));
             Assert.Equal("only", HttpHelper.getPageContent("only", 1));
+            Browse("http://localhost/news.aspx?q=it's", "q=it's");
+            Assert.Contains("<a href='/news.aspx?q=it&#39;s&amp;p=2'>2 </a>", HttpHelper.getPageContent("one[pages]two", 1));
         }
 
         [Fact]
@@ -163,7 +166,8 @@ namespace CommonUnit.Tests
             Assert.Equal("application/json:{\"a\":\"中\"}", HttpHelper.SendPostHttpRequest(server + "api", "application/json", "{\"a\":\"中\"}"));
 
             listener.Close();
-            Assert.Equal("", HttpHelper.SendPostHttpRequest(server + "api", "application/json", "{}"));
+            Assert.False(HttpHelper.gethttp(server + "page"));
+            Assert.Throws<WebException>(() => HttpHelper.SendPostHttpRequest(server + "api", "application/json", "{}"));
         }
     }
 }

@@ -63,11 +63,11 @@ namespace CommonUnit.Base
                 }
             
                 // Row 1 holds the titles, so data starts at row 2 and runs to the last row of
-                // UsedRange.
+                // UsedRange; cells right of the last title are not read.
                 for (int rowIndex = 2; rowIndex <= rowCount; rowIndex++)
                 {
                     System.Data.DataRow dr = datatable.NewRow();
-                    for (int cellIndex = 1; cellIndex <= columnCount; cellIndex++)
+                    for (int cellIndex = 1; cellIndex <= datatable.Columns.Count; cellIndex++)
                     {
                         cell = (Excel.Range)worksheet.Cells[rowIndex, cellIndex];
                         // A cell with no value becomes an empty string; otherwise the displayed
@@ -347,8 +347,10 @@ namespace CommonUnit.Base
         {
             try
             {
+                DateTime beforeTime = DateTime.Now;
                 // 创建 Application 对象 
                 Excel.Application app = new Excel.Application();
+                DateTime afterTime = DateTime.Now;
                 // 取得Application 对象所有的Workbook 
                 Excel.Sheets worksheets;
                 Excel.Workbook wb = null;
@@ -368,8 +370,9 @@ namespace CommonUnit.Base
                 worksheet.PageSetup.CenterHorizontally = true;
                 worksheet.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
                 // The sixth to eighth arguments turn on print-to-file and collation and give the
-                // output file, so the sheet is not sent straight to a printer.
-                worksheet.PrintOut(Type.Missing, Type.Missing, Type.Missing, false, Type.Missing, true, true, @"E:\a\DY.prn");
+                // output file, the workbook's name with .prn, so the sheet is not sent straight to
+                // a printer.
+                worksheet.PrintOut(Type.Missing, Type.Missing, Type.Missing, false, Type.Missing, true, true, System.IO.Path.ChangeExtension(file, ".prn"));
 
                 // Marking the workbook as saved stops Excel from asking to save changes when it is
                 // closed.
@@ -378,7 +381,7 @@ namespace CommonUnit.Base
                 app.Workbooks.Close();
                 app.Visible = false;
                 app.Quit();
-                KillExcelProcess();//杀掉进程
+                KillExcelProcess(beforeTime, afterTime);//杀掉进程
             }
             catch (Exception ex)
             {
@@ -389,16 +392,17 @@ namespace CommonUnit.Base
         /// <summary>
         /// 杀死当前Excel进程
         /// </summary>
-        private static void KillExcelProcess()
+        private static void KillExcelProcess(DateTime beforeTime, DateTime afterTime)
         {
 
-            // This kills every process named EXCEL on the machine, including instances this
-            // program did not start.
+            // Only a process named EXCEL that started while this program created its Application
+            // is killed, so instances the user opened keep running.
             Process[] processes = Process.GetProcessesByName("EXCEL");
             foreach (Process process in processes)
             {
                 DateTime startTime = process.StartTime;
-                process.Kill();
+                if (startTime >= beforeTime && startTime <= afterTime)
+                    process.Kill();
             }
         }
     }

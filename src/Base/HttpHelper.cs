@@ -21,7 +21,15 @@ namespace CommonUnit.Base
         public static bool gethttp(string urlstr)
         {
             WebRequest wp = WebRequest.Create(urlstr);
-            HttpWebResponse httpres = (HttpWebResponse)wp.GetResponse();
+            HttpWebResponse httpres;
+            try
+            {
+                httpres = (HttpWebResponse)wp.GetResponse();
+            }
+            catch (WebException)
+            {
+                return false;
+            }
             string str = "";
             Stream str1 = httpres.GetResponseStream();
             StreamReader copystr = new StreamReader(str1, Encoding.GetEncoding("GB2312"));
@@ -32,6 +40,7 @@ namespace CommonUnit.Base
                 if (zaibu != null)
                     str += zaibu;
             }
+            httpres.Close();
             if (str == "")
             {
                 return false;
@@ -91,7 +100,7 @@ namespace CommonUnit.Base
                 if (Pindex > 1)
                 {
                     int num = Pindex - 1;
-                    sb2.Append("<a href='" + getUrlandPram("p", num.ToString()) + "'>上一页</a>");
+                    sb2.Append("<a href='" + HttpUtility.HtmlAttributeEncode(getUrlandPram("p", num.ToString())) + "'>上一页</a>");
                 }
 
 
@@ -100,14 +109,14 @@ namespace CommonUnit.Base
                     if (i == Pindex)
                         sb2.Append("<span>" + i.ToString() + "</span>  ");
                     else
-                        sb2.Append(" <a href='" + getUrlandPram("p", i.ToString()) + "'>" + i.ToString() + " </a> ");
+                        sb2.Append(" <a href='" + HttpUtility.HtmlAttributeEncode(getUrlandPram("p", i.ToString())) + "'>" + i.ToString() + " </a> ");
                 }
 
                 //下一页
                 if (pageCount > Pindex)
                 {
                     int num = Pindex + 1;
-                    sb2.Append("<a href='" + getUrlandPram("p", num.ToString()) + "'>下一页</a>");
+                    sb2.Append("<a href='" + HttpUtility.HtmlAttributeEncode(getUrlandPram("p", num.ToString())) + "'>下一页</a>");
                 }
 
                 sb2.Append("</div>");
@@ -200,6 +209,7 @@ namespace CommonUnit.Base
                                     return temparyip[i];    //找到不是内网的地址 
                                 }
                             }
+                            result = null;    //全是内网或非IP，取IP 
                         }
                         else if (IsIPAddress(result)) //代理即是IP格式 
                             return result;
@@ -302,6 +312,7 @@ namespace CommonUnit.Base
             }
             catch (System.Exception)
             {
+                throw;
             }
 
             return responseText;

@@ -32,10 +32,12 @@ namespace CommonUnit.IDGenerator
                 parm.IDLength = 5;
             // Adds 10^IDLength and drops the leading digit to zero-pad: length 5, base 41 gives
             // 100042, then "00042". Math.Pow overflows int from length 10, and an ID that reaches
-            // 10^IDLength gains a digit.
+            // 10^IDLength gains a digit: base 99999 gives "100000".
             int r = (int)Math.Pow(10, parm.IDLength);
             r = r + baseInt + 1;
             result = r.ToString().Substring(1);
+            if (baseInt + 1 >= (int)Math.Pow(10, parm.IDLength))
+                result = (baseInt + 1).ToString();
             return result;
         }
     }
