@@ -20,28 +20,28 @@ namespace CommonUnit.Base
         /// <returns>true 成功</returns>
         public static bool gethttp(string urlstr)
         {
-            WebRequest wp = WebRequest.Create(urlstr);
+            WebRequest request = WebRequest.Create(urlstr);
             HttpWebResponse httpres;
             try
             {
-                httpres = (HttpWebResponse)wp.GetResponse();
+                httpres = (HttpWebResponse)request.GetResponse();
             }
             catch (WebException)
             {
                 return false;
             }
-            string str = "";
-            Stream str1 = httpres.GetResponseStream();
-            StreamReader copystr = new StreamReader(str1, Encoding.GetEncoding("GB2312"));
-            string zaibu = "";
-            while (zaibu != null)
+            string content = "";
+            Stream stream = httpres.GetResponseStream();
+            StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("GB2312"));
+            string line = "";
+            while (line != null)
             {
-                zaibu = copystr.ReadLine();
-                if (zaibu != null)
-                    str += zaibu;
+                line = reader.ReadLine();
+                if (line != null)
+                    content += line;
             }
             httpres.Close();
-            if (str == "")
+            if (content == "")
             {
                 return false;
             }
@@ -74,20 +74,20 @@ namespace CommonUnit.Base
         {
             //分离数据
 
-            string[] str = Regex.Split(strContent, Regex.Escape("[pages]"));
+            string[] pages = Regex.Split(strContent, Regex.Escape("[pages]"));
 
-            int pageCount = str.Length;
+            int pageCount = pages.Length;
 
             StringBuilder sb = new StringBuilder();
 
             if (Pindex >= 1 && (pageCount >= Pindex))
             {
-                sb.Append(str[Pindex - 1]);
+                sb.Append(pages[Pindex - 1]);
             }
             else
             {
                 //显示
-                sb.Append(str[0]);
+                sb.Append(pages[0]);
             }
 
             if (pageCount > 1)
@@ -163,16 +163,16 @@ namespace CommonUnit.Base
         /// <summary>
         /// 判断是否IP地址
         /// </summary>
-        /// <param name="str1">判断字符串</param>
+        /// <param name="ip">判断字符串</param>
         /// <returns>返回判断结果</returns>
-        public static bool IsIPAddress(string str1)
+        public static bool IsIPAddress(string ip)
         {
-            if (str1 == null || str1 == string.Empty || str1.Length < 7 || str1.Length > 15) return false;
+            if (ip == null || ip == string.Empty || ip.Length < 7 || ip.Length > 15) return false;
 
             string regformat = @"^\d{1,3}[\.]\d{1,3}[\.]\d{1,3}[\.]\d{1,3}$";
 
             Regex regex = new Regex(regformat, RegexOptions.IgnoreCase);
-            return regex.IsMatch(str1);
+            return regex.IsMatch(ip);
         }
 
 
@@ -198,15 +198,15 @@ namespace CommonUnit.Base
                         {
                             //有",",估计多个代理。取第一个不是内网的IP。 
                             result = result.Replace(" ", "").Replace("'", "");
-                            string[] temparyip = result.Split(",;".ToCharArray());
-                            for (int i = 0; i < temparyip.Length; i++)
+                            string[] forwardedIps = result.Split(",;".ToCharArray());
+                            for (int i = 0; i < forwardedIps.Length; i++)
                             {
-                                if (IsIPAddress(temparyip[i])
-                                        && temparyip[i].Substring(0, 3) != "10."
-                                        && temparyip[i].Substring(0, 7) != "192.168"
-                                        && temparyip[i].Substring(0, 7) != "172.16.")
+                                if (IsIPAddress(forwardedIps[i])
+                                        && forwardedIps[i].Substring(0, 3) != "10."
+                                        && forwardedIps[i].Substring(0, 7) != "192.168"
+                                        && forwardedIps[i].Substring(0, 7) != "172.16.")
                                 {
-                                    return temparyip[i];    //找到不是内网的地址 
+                                    return forwardedIps[i];    //找到不是内网的地址 
                                 }
                             }
                             result = null;    //全是内网或非IP，取IP 

@@ -24,14 +24,14 @@ namespace CommonUnit.Base
         /// <summary>
         /// 记录事件到指定名称的文件中
         /// </summary>
-        /// <param name="p1">文件名</param>
+        /// <param name="fileName">文件名</param>
         /// <param name="readme">事件内容</param>
-        public static void writestr(String p1, string readme)
+        public static void writestr(String fileName, string readme)
         {
             String path = ConfigUtil.AppKeyValue("LogSite");
             if (path == null || path.Equals(""))
                 path = "d:";
-            StreamWriter writers = new StreamWriter(path+"/"+p1 + ".txt", true);
+            StreamWriter writers = new StreamWriter(path+"/"+fileName + ".txt", true);
             writers.WriteLine("\r\n" + "事件：" + readme + "\r\n" + "操作时间：" +
             DateTime.Now.ToString("yyy-MM-dd HH:mm:ss"));
             writers.Close();
