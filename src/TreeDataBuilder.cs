@@ -53,8 +53,7 @@ namespace CommonUnit
                 if (item.parentid.Equals(data.id))
                 {
                     bool bcheck = HaveSimpleChildren(objs, item);
-                    object od;
-                    od = new
+                    object od = new
                     {
                         id = item.id,
                         text = item.text,
@@ -122,8 +121,7 @@ namespace CommonUnit
                 if (item.parentid.Equals(data.id))
                 {
                     bool bcheck = HaveSimpleChildren(objs, item);
-                    object od;
-                    od = new
+                    object od = new
                     {
                         id = item.id,
                         text = item.text,

@@ -65,8 +65,7 @@ namespace CommonUnit.Base
 
         public static bool IsRange(DateTime CompareDT, DateTime SDT, DateTime EDT)
         {
-            bool r = CompareDT.CompareTo(SDT) >= 0 && CompareDT.CompareTo(EDT) <= 0;
-            return r;
+            return CompareDT.CompareTo(SDT) >= 0 && CompareDT.CompareTo(EDT) <= 0;
         }
         
         /// <summary>

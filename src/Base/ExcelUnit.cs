@@ -24,8 +24,6 @@ namespace CommonUnit.Base
             Excel.Workbook wb = null;
             object missing = System.Reflection.Missing.Value;
             DataTable datatable = new DataTable();
-            Stopwatch stopwatch = new Stopwatch();//计时器
-            stopwatch.Start();//开始计时
 
             try
             {
@@ -45,7 +43,6 @@ namespace CommonUnit.Base
                     return null;
 
                 int rowCount = worksheet.UsedRange.Rows.Count;
-                int columnCount = worksheet.UsedRange.Columns.Count;
 
                 int columnIndex = 1;
                 Excel.Range cell = (Excel.Range)worksheet.Cells[1, 1];
@@ -77,8 +74,6 @@ namespace CommonUnit.Base
                     }
                    datatable.Rows.Add(dr);
                 }
-                stopwatch.Stop();//计时结束
-                TimeSpan timespan = stopwatch.Elapsed;//获取当前实例测量得出的总时间
                 return datatable;
             }
             catch
